@@ -1,0 +1,108 @@
+using MsmsImportExport;
+using Nonlinear.Extensibility;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+namespace SequestSqtMsmsImportExport
+{
+	/// <summary>
+	/// Writes one .ms2 file per run name. Each file is opened on the first spectrum seen for that
+	/// run.
+	/// </summary>
+	public sealed class SequestMS2Writer : IExtensibilityDataWriter, IDisposable
+	{
+		private readonly IExportStreamCreator streamCreator;
+
+		private readonly Dictionary<string, ISequestMs2LineWriter> writers;
+
+		public SequestMS2Writer(IExportStreamCreator streamCreator)
+		{
+			this.streamCreator = streamCreator;
+			// Run names that differ only in case share one file.
+			this.writers = new Dictionary<string, ISequestMs2LineWriter>(StringComparer.OrdinalIgnoreCase);
+		}
+
+		public void Write(IDictionary<string, object> msmsTrace)
+		{
+			string strs = msmsTrace.Get<string>("runName");
+			ISequestMs2LineWriter str = this.Writer(strs);
+			int num = msmsTrace.Get<int>("scanNumber");
+			double num1 = msmsTrace.Get<double>("mz");
+			int num2 = msmsTrace.Get<int>("z");
+			TimeSpan timeSpan = msmsTrace.Get<TimeSpan>("sampleRetentionTime");
+			MassCharge precursorMassCharge = new MassCharge(num1, num2);
+			// The scan number fills both the first and last scan fields. ".##" keeps at most two
+			// decimals, e.g. 445.127 gives "445.13".
+			str.WriteLine(string.Format(CultureInfo.InvariantCulture, "S\t{0}\t{0}\t{1:.##}", new object[] { num, num1 }));
+			str.WriteLine(string.Format(CultureInfo.InvariantCulture, "I\tRTime\t{0:.##}", new object[] { timeSpan.TotalMinutes }));
+			// The Z line holds the charge and the singly protonated mass of the precursor.
+			str.WriteLine(string.Format(CultureInfo.InvariantCulture, "Z\t{0}\t{1:.##}", new object[] { num2, precursorMassCharge.SinglyProtonatedMZ().MZ }));
+			IEnumerator enumerator = msmsTrace.Get<double[]>("masses").GetEnumerator();
+			IEnumerator enumerator1 = msmsTrace.Get<double[]>("intensities").GetEnumerator();
+			// Masses and intensities are paired by position. Extra entries in the longer array are
+			// dropped.
+			while (enumerator.MoveNext() && enumerator1.MoveNext())
+			{
+				str.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0:.#} {1:.#}", new object[] { enumerator.Current, enumerator1.Current }));
+			}
+		}
+
+		private ISequestMs2LineWriter Writer(string run)
+		{
+			ISequestMs2LineWriter str;
+			if (this.writers.TryGetValue(run, out str))
+			{
+				return str;
+			}
+			try
+			{
+				str = this.InitializeWriter(run);
+				this.writers.Add(run, str);
+			}
+			catch (MS2FileCreationException mS2FileCreationException1)
+			{
+				MS2FileCreationException mS2FileCreationException = mS2FileCreationException1;
+				// A discarding writer is registered so only the first trace of a failed run
+				// throws. Later traces for that run are silently dropped instead of retrying.
+				this.writers.Add(run, new FailedFileMs2LineWriter());
+				throw new InvalidOperationException(mS2FileCreationException.Message, mS2FileCreationException);
+			}
+			return str;
+		}
+
+		private ISequestMs2LineWriter InitializeWriter(string run)
+		{
+			// The stream creator decides where "<run>.ms2" goes.
+			string str = string.Concat(run, ".ms2");
+			Stream stream = this.streamCreator.CreateExportStream(str);
+			StreamWriter streamWriter = new StreamWriter(stream);
+			SequestMs2LineWriter sequestMs2LineWriter = new SequestMs2LineWriter(streamWriter);
+			// These header lines must be written before any S line.
+			sequestMs2LineWriter.WriteLine("H\tCreationDate\tunknown");
+			sequestMs2LineWriter.WriteLine("H\tExtractor\tProgenesis LC-MS MS2 exporter");
+			sequestMs2LineWriter.WriteLine("H\tExtractorVersion\t1");
+			sequestMs2LineWriter.WriteLine("H\tExtractorOptions");
+			return sequestMs2LineWriter;
+		}
+
+		public void Dispose()
+		{
+			foreach (ISequestMs2LineWriter value in this.writers.Values)
+			{
+				value.Close();
+			}
+			// Clearing the writers means a second Dispose closes nothing.
+			this.writers.Clear();
+		}
+
+		public void Flush()
+		{
+			foreach (ISequestMs2LineWriter value in this.writers.Values)
+			{
+				value.Flush();
+			}
+		}
+	}
+}
