@@ -4,8 +4,8 @@ using System.Collections.Generic;
 namespace Nonlinear.Lcms.Search
 {
 	/// <summary>
-	/// An unmodified peptide sequence and its modifications. The count is not kept by this
-	/// stand-in.
+	/// An unmodified peptide sequence and its modifications. The missed cleavages are not kept by
+	/// this stand-in.
 	/// </summary>
 	public class PeptideInformation
 	{
