@@ -33,19 +33,19 @@ namespace SequestSqtMsmsImportExport
 			int num2 = msmsTrace.Get<int>("z");
 			TimeSpan timeSpan = msmsTrace.Get<TimeSpan>("sampleRetentionTime");
 			MassCharge precursorMassCharge = new MassCharge(num1, num2);
-			// The scan number fills both the first and last scan fields. ".##" keeps at most two
+			// The scan number fills both the first and last scan fields. "0.##" keeps at most two
 			// decimals, e.g. 445.127 gives "445.13".
-			str.WriteLine(string.Format(CultureInfo.InvariantCulture, "S\t{0}\t{0}\t{1:.##}", new object[] { num, num1 }));
-			str.WriteLine(string.Format(CultureInfo.InvariantCulture, "I\tRTime\t{0:.##}", new object[] { timeSpan.TotalMinutes }));
+			str.WriteLine(string.Format(CultureInfo.InvariantCulture, "S\t{0}\t{0}\t{1:0.##}", new object[] { num, num1 }));
+			str.WriteLine(string.Format(CultureInfo.InvariantCulture, "I\tRTime\t{0:0.##}", new object[] { timeSpan.TotalMinutes }));
 			// The Z line holds the charge and the singly protonated mass of the precursor.
-			str.WriteLine(string.Format(CultureInfo.InvariantCulture, "Z\t{0}\t{1:.##}", new object[] { num2, precursorMassCharge.SinglyProtonatedMZ().MZ }));
+			str.WriteLine(string.Format(CultureInfo.InvariantCulture, "Z\t{0}\t{1:0.##}", new object[] { num2, precursorMassCharge.SinglyProtonatedMZ().MZ }));
 			IEnumerator enumerator = msmsTrace.Get<double[]>("masses").GetEnumerator();
 			IEnumerator enumerator1 = msmsTrace.Get<double[]>("intensities").GetEnumerator();
 			// Masses and intensities are paired by position. Extra entries in the longer array are
 			// dropped.
 			while (enumerator.MoveNext() && enumerator1.MoveNext())
 			{
-				str.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0:.#} {1:.#}", new object[] { enumerator.Current, enumerator1.Current }));
+				str.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0:0.#} {1:0.#}", new object[] { enumerator.Current, enumerator1.Current }));
 			}
 		}
 
