@@ -109,7 +109,7 @@ namespace SequestSqtMsmsImportExport
 		private static Regex InitializeModificationTextMatch()
 		{
 			// "(STY# Phospho)" maps '#' to "STY Phospho".
-			return new Regex(string.Format(CultureInfo.InvariantCulture, "\\((?<{0}>[A-Z]+)(?<{1}>[\\^*@#~$\\[\\]]) (?<{2}>[^\\)]+)\\)", new object[] { "aminoAcids", "symbol", "description" }), RegexOptions.Compiled);
+			return new Regex(string.Format(CultureInfo.InvariantCulture, "\\((?<{0}>[A-Z]+)(?<{1}>[\\^*@#~$\\[\\]]) (?<{2}>[^\\)]+)\\)", new object[] { SqtReader.aminoAcidsMatch, SqtReader.symbolMatch, SqtReader.descriptionMatch }), RegexOptions.Compiled);
 		}
 
 		private static string ParseSpectrumLine(string[] currentLine, string rawFileName)
@@ -218,9 +218,9 @@ namespace SequestSqtMsmsImportExport
 			{
 				for (Match i = SqtReader.modificationExpression.Match(str); i.Success; i = i.NextMatch())
 				{
-					string value = i.Groups["aminoAcids"].Value;
-					string str1 = i.Groups["symbol"].Value;
-					string value1 = i.Groups["description"].Value;
+					string value = i.Groups[SqtReader.aminoAcidsMatch].Value;
+					string str1 = i.Groups[SqtReader.symbolMatch].Value;
+					string value1 = i.Groups[SqtReader.descriptionMatch].Value;
 					yield return Tuple.Create<char, string>(str1[0], string.Format(CultureInfo.InvariantCulture, "{0} {1}", new object[] { value, value1 }));
 				}
 			}
