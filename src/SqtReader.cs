@@ -136,10 +136,9 @@ namespace SequestSqtMsmsImportExport
 		/// </summary>
 		private static T SafeParse<T>(string text, Func<string, IFormatProvider, T> parse)
 		{
-			T tServed;
 			try
 			{
-				tServed = parse(text, CultureInfo.InvariantCulture);
+				return parse(text, CultureInfo.InvariantCulture);
 			}
 			catch (FormatException formatException)
 			{
@@ -149,7 +148,6 @@ namespace SequestSqtMsmsImportExport
 			{
 				throw new InvalidOperationException(string.Format(CultureInfo.CurrentCulture, Resources.CouldNotParse, new object[] { text }), overflowException);
 			}
-			return tServed;
 		}
 
 		private static void ValidateEntryCount(string[] currentLine, int expected)
@@ -188,10 +186,10 @@ namespace SequestSqtMsmsImportExport
 				}
 				else if (this.currentLine.Length > 1 && this.currentLine[1] == "DiffMod")
 				{
-					for (int i = 2; i < (int)this.currentLine.Length; i++)
+					for (int i = 2; i < this.currentLine.Length; i++)
 					{
 						string[] strArrays = this.currentLine[i].Split(new char[] { ' ' });
-						for (int j = 0; j < (int)strArrays.Length; j++)
+						for (int j = 0; j < strArrays.Length; j++)
 						{
 							string str = strArrays[j];
 							// Only the first symbol in a token counts.
@@ -224,7 +222,6 @@ namespace SequestSqtMsmsImportExport
 					yield return Tuple.Create<char, string>(str1[0], string.Format(CultureInfo.InvariantCulture, "{0} {1}", new object[] { value, value1 }));
 				}
 			}
-			yield break;
 		}
 
 		private static PeptideInformation ParsePeptide(string[] entries, IDictionary<char, string> modificationTable, out char precedingAminoAcid, out char followingAminoAcid)
@@ -248,7 +245,7 @@ namespace SequestSqtMsmsImportExport
 		{
 			// With an empty table no symbol is removed, so any symbol in the sequence fails the A
 			// to Z check below.
-			char[] array = (new List<char>(modificationTable.Keys)).ToArray();
+			char[] array = modificationTable.Keys.ToArray();
 			List<PeptideModification> peptideModifications = new List<PeptideModification>();
 			string str = sequence;
 			int num = str.IndexOfAny(array);
@@ -263,13 +260,7 @@ namespace SequestSqtMsmsImportExport
 				num = str.IndexOfAny(array);
 			}
 			// Lowercase letters or leftover symbols reject the sequence.
-			if (str.Any((char c) => {
-				if (c < 'A')
-				{
-					return true;
-				}
-				return c > 'Z';
-			}))
+			if (str.Any((char c) => c < 'A' || c > 'Z'))
 			{
 				throw new InvalidOperationException(string.Format(CultureInfo.CurrentCulture, Resources.UnrecognizedSymbolInSequence, new object[] { sequence }));
 			}
@@ -282,7 +273,7 @@ namespace SequestSqtMsmsImportExport
 			// "-" marks a terminus and becomes a space, the same as an empty part.
 			if (adjoiningAminoAcid.Length > 0 && adjoiningAminoAcid != "-")
 			{
-				chr = adjoiningAminoAcid.ToCharArray()[0];
+				chr = adjoiningAminoAcid[0];
 			}
 			return chr;
 		}
