@@ -70,14 +70,14 @@ namespace SequestSqtMsmsImportExport
 				// skipped.
 				if (this.currentLine.Length > 1 && this.currentLine[0].Length == 1)
 				{
-					string str = this.currentLine[0];
-					if (str == "S")
+					string lineType = this.currentLine[0];
+					if (lineType == "S")
 					{
 						// Resetting here makes an L line that directly follows an S line an error.
 						peptide = null;
 						scanTitle = SqtReader.ParseSpectrumLine(this.currentLine, this.rawFileName);
 					}
-					else if (str == "M")
+					else if (lineType == "M")
 					{
 						if (scanTitle == null)
 						{
@@ -88,7 +88,7 @@ namespace SequestSqtMsmsImportExport
 						peptide = SqtReader.ParsePeptide(this.currentLine, modificationTable, out precedingAminoAcid, out followingAminoAcid);
 						score = SqtReader.ParseCorrelationScore(this.currentLine);
 					}
-					else if (str == "L")
+					else if (lineType == "L")
 					{
 						if (peptide == null)
 						{
@@ -115,10 +115,10 @@ namespace SequestSqtMsmsImportExport
 		private static string ParseSpectrumLine(string[] currentLine, string rawFileName)
 		{
 			SqtReader.ValidateEntryCount(currentLine, 10);
-			int num = SqtReader.ParseInteger(currentLine[1]);
-			int num1 = SqtReader.ParseInteger(currentLine[2]);
-			int num2 = SqtReader.ParseInteger(currentLine[3]);
-			return string.Format(CultureInfo.InvariantCulture, "{0}.{1}.{2}.{3}", new object[] { rawFileName, num, num1, num2 });
+			int firstScan = SqtReader.ParseInteger(currentLine[1]);
+			int lastScan = SqtReader.ParseInteger(currentLine[2]);
+			int charge = SqtReader.ParseInteger(currentLine[3]);
+			return string.Format(CultureInfo.InvariantCulture, "{0}.{1}.{2}.{3}", new object[] { rawFileName, firstScan, lastScan, charge });
 		}
 
 		private static int ParseInteger(string text)
@@ -156,8 +156,8 @@ namespace SequestSqtMsmsImportExport
 			{
 				return;
 			}
-			string str = string.Join("\t", currentLine);
-			throw new InvalidOperationException(string.Format(CultureInfo.CurrentCulture, Resources.NotEnoughEntriesInLine, new object[] { str }));
+			string line = string.Join("\t", currentLine);
+			throw new InvalidOperationException(string.Format(CultureInfo.CurrentCulture, Resources.NotEnoughEntriesInLine, new object[] { line }));
 		}
 
 		private static ProteinInformation ParseLocusLine(string[] entries)
@@ -169,7 +169,7 @@ namespace SequestSqtMsmsImportExport
 
 		private IDictionary<char, string> ReadVariableModificationsFromHeader()
 		{
-			Dictionary<char, string> chrs = new Dictionary<char, string>();
+			Dictionary<char, string> modifications = new Dictionary<char, string>();
 			// The header runs while the first field is "H" or longer than one character. It stops
 			// at the first other line.
 			while (this.ReadNextLine() && (this.currentLine[0] == "H" || this.currentLine[0].Length > 1))
@@ -181,45 +181,45 @@ namespace SequestSqtMsmsImportExport
 					foreach (Tuple<char, string> tuple in SqtReader.ParseModificationSpecifierLine(this.currentLine))
 					{
 						// A symbol defined twice throws ArgumentException from Add.
-						chrs.Add(tuple.Item1, tuple.Item2);
+						modifications.Add(tuple.Item1, tuple.Item2);
 					}
 				}
 				else if (this.currentLine.Length > 1 && this.currentLine[1] == "DiffMod")
 				{
 					for (int i = 2; i < this.currentLine.Length; i++)
 					{
-						string[] strArrays = this.currentLine[i].Split(new char[] { ' ' });
-						for (int j = 0; j < strArrays.Length; j++)
+						string[] tokens = this.currentLine[i].Split(new char[] { ' ' });
+						for (int j = 0; j < tokens.Length; j++)
 						{
-							string str = strArrays[j];
+							string token = tokens[j];
 							// Only the first symbol in a token counts.
-							int num = str.IndexOfAny(SqtReader.modificationIndicators);
-							if (num <= -1)
+							int symbolIndex = token.IndexOfAny(SqtReader.modificationIndicators);
+							if (symbolIndex <= -1)
 							{
 								continue;
 							}
-							char chr = str[num];
+							char symbol = token[symbolIndex];
 							// "M*=+15.995" gives '*' mapped to "M +15.995".
-							string str1 = str.Replace(chr, ' ').Replace("=", string.Empty).Replace("(", string.Empty).Replace(")", string.Empty);
-							str1 = str1.Trim();
-							chrs.Add(chr, str1);
+							string description = token.Replace(symbol, ' ').Replace("=", string.Empty).Replace("(", string.Empty).Replace(")", string.Empty);
+							description = description.Trim();
+							modifications.Add(symbol, description);
 						}
 					}
 				}
 			}
-			return chrs;
+			return modifications;
 		}
 
 		public static IEnumerable<Tuple<char, string>> ParseModificationSpecifierLine(IEnumerable<string> currentLine)
 		{
-			foreach (string str in currentLine)
+			foreach (string field in currentLine)
 			{
-				for (Match i = SqtReader.modificationExpression.Match(str); i.Success; i = i.NextMatch())
+				for (Match match = SqtReader.modificationExpression.Match(field); match.Success; match = match.NextMatch())
 				{
-					string value = i.Groups[SqtReader.aminoAcidsMatch].Value;
-					string str1 = i.Groups[SqtReader.symbolMatch].Value;
-					string value1 = i.Groups[SqtReader.descriptionMatch].Value;
-					yield return Tuple.Create<char, string>(str1[0], string.Format(CultureInfo.InvariantCulture, "{0} {1}", new object[] { value, value1 }));
+					string aminoAcids = match.Groups[SqtReader.aminoAcidsMatch].Value;
+					string symbol = match.Groups[SqtReader.symbolMatch].Value;
+					string description = match.Groups[SqtReader.descriptionMatch].Value;
+					yield return Tuple.Create<char, string>(symbol[0], string.Format(CultureInfo.InvariantCulture, "{0} {1}", new object[] { aminoAcids, description }));
 				}
 			}
 		}
@@ -231,13 +231,13 @@ namespace SequestSqtMsmsImportExport
 
 		private static PeptideInformation ParsePeptideInformation(string peptideLine, IDictionary<char, string> modificationTable, out char preceding, out char following)
 		{
-			string[] strArrays = peptideLine.Split(new char[] { '.' });
+			string[] parts = peptideLine.Split(new char[] { '.' });
 			// "K.PEPT*IDE.R" gives preceding 'K', following 'R' and sequence "PEPT*IDE". Parts
 			// beyond the third are ignored.
-			SqtReader.ValidateEntryCount(strArrays, 3);
-			preceding = SqtReader.ParseAdjoiningAminoAcid(strArrays[0]);
-			following = SqtReader.ParseAdjoiningAminoAcid(strArrays[2]);
-			SqtReader.ParsedModifications parsedModification = SqtReader.ParseModifications(strArrays[1], modificationTable);
+			SqtReader.ValidateEntryCount(parts, 3);
+			preceding = SqtReader.ParseAdjoiningAminoAcid(parts[0]);
+			following = SqtReader.ParseAdjoiningAminoAcid(parts[2]);
+			SqtReader.ParsedModifications parsedModification = SqtReader.ParseModifications(parts[1], modificationTable);
 			return new PeptideInformation(parsedModification.UnmodifiedSequence, parsedModification.Modifications, -1);
 		}
 
@@ -245,49 +245,49 @@ namespace SequestSqtMsmsImportExport
 		{
 			// With an empty table no symbol is removed, so any symbol in the sequence fails the A
 			// to Z check below.
-			char[] array = modificationTable.Keys.ToArray();
+			char[] symbols = modificationTable.Keys.ToArray();
 			List<PeptideModification> peptideModifications = new List<PeptideModification>();
-			string str = sequence;
-			int num = str.IndexOfAny(array);
-			while (num > -1)
+			string unmodifiedSequence = sequence;
+			int index = unmodifiedSequence.IndexOfAny(symbols);
+			while (index > -1)
 			{
-				char chr = str[num];
+				char symbol = unmodifiedSequence[index];
 				// The position is the 0-based index of the residue before the symbol: "PEPT*IDE"
 				// gives 3. A leading symbol gives -1. Each symbol is removed before the next
 				// search, so positions refer to the unmodified sequence.
-				peptideModifications.Add(new PeptideModification(modificationTable[chr], num - 1, null));
-				str = str.Remove(num, 1);
-				num = str.IndexOfAny(array);
+				peptideModifications.Add(new PeptideModification(modificationTable[symbol], index - 1, null));
+				unmodifiedSequence = unmodifiedSequence.Remove(index, 1);
+				index = unmodifiedSequence.IndexOfAny(symbols);
 			}
 			// Lowercase letters or leftover symbols reject the sequence.
-			if (str.Any((char c) => c < 'A' || c > 'Z'))
+			if (unmodifiedSequence.Any((char c) => c < 'A' || c > 'Z'))
 			{
 				throw new InvalidOperationException(string.Format(CultureInfo.CurrentCulture, Resources.UnrecognizedSymbolInSequence, new object[] { sequence }));
 			}
-			return new SqtReader.ParsedModifications(str, peptideModifications);
+			return new SqtReader.ParsedModifications(unmodifiedSequence, peptideModifications);
 		}
 
 		private static char ParseAdjoiningAminoAcid(string adjoiningAminoAcid)
 		{
-			char chr = ' ';
+			char aminoAcid = ' ';
 			// "-" marks a terminus and becomes a space, the same as an empty part.
 			if (adjoiningAminoAcid.Length > 0 && adjoiningAminoAcid != "-")
 			{
-				chr = adjoiningAminoAcid[0];
+				aminoAcid = adjoiningAminoAcid[0];
 			}
-			return chr;
+			return aminoAcid;
 		}
 
 		private bool ReadNextLine()
 		{
-			string str = string.Empty;
+			string line = string.Empty;
 			// Blank lines are skipped. Null ends the stream.
-			while (string.IsNullOrEmpty(str) && str != null)
+			while (string.IsNullOrEmpty(line) && line != null)
 			{
-				str = this.reader.ReadLine();
+				line = this.reader.ReadLine();
 			}
-			this.currentLine = (str == null ? null : (
-				from s in str.Split(new char[] { '\t' })
+			this.currentLine = (line == null ? null : (
+				from s in line.Split(new char[] { '\t' })
 				where s.Length > 0
 				select s).ToArray<string>());
 			return this.currentLine != null;
