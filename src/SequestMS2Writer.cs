@@ -26,57 +26,56 @@ namespace SequestSqtMsmsImportExport
 
 		public void Write(IDictionary<string, object> msmsTrace)
 		{
-			string strs = msmsTrace.Get<string>("runName");
-			ISequestMs2LineWriter str = this.Writer(strs);
-			int num = msmsTrace.Get<int>("scanNumber");
-			double num1 = msmsTrace.Get<double>("mz");
-			int num2 = msmsTrace.Get<int>("z");
-			TimeSpan timeSpan = msmsTrace.Get<TimeSpan>("sampleRetentionTime");
-			MassCharge precursorMassCharge = new MassCharge(num1, num2);
+			string runName = msmsTrace.Get<string>("runName");
+			ISequestMs2LineWriter writer = this.Writer(runName);
+			int scanNumber = msmsTrace.Get<int>("scanNumber");
+			double mz = msmsTrace.Get<double>("mz");
+			int charge = msmsTrace.Get<int>("z");
+			TimeSpan retentionTime = msmsTrace.Get<TimeSpan>("sampleRetentionTime");
+			MassCharge precursorMassCharge = new MassCharge(mz, charge);
 			// The scan number fills both the first and last scan fields. "0.##" keeps at most two
 			// decimals, e.g. 445.127 gives "445.13".
-			str.WriteLine(string.Format(CultureInfo.InvariantCulture, "S\t{0}\t{0}\t{1:0.##}", new object[] { num, num1 }));
-			str.WriteLine(string.Format(CultureInfo.InvariantCulture, "I\tRTime\t{0:0.##}", new object[] { timeSpan.TotalMinutes }));
+			writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "S\t{0}\t{0}\t{1:0.##}", new object[] { scanNumber, mz }));
+			writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "I\tRTime\t{0:0.##}", new object[] { retentionTime.TotalMinutes }));
 			// The Z line holds the charge and the singly protonated mass of the precursor.
-			str.WriteLine(string.Format(CultureInfo.InvariantCulture, "Z\t{0}\t{1:0.##}", new object[] { num2, precursorMassCharge.SinglyProtonatedMZ().MZ }));
-			IEnumerator enumerator = msmsTrace.Get<double[]>("masses").GetEnumerator();
-			IEnumerator enumerator1 = msmsTrace.Get<double[]>("intensities").GetEnumerator();
+			writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "Z\t{0}\t{1:0.##}", new object[] { charge, precursorMassCharge.SinglyProtonatedMZ().MZ }));
+			IEnumerator masses = msmsTrace.Get<double[]>("masses").GetEnumerator();
+			IEnumerator intensities = msmsTrace.Get<double[]>("intensities").GetEnumerator();
 			// Masses and intensities are paired by position. Extra entries in the longer array are
 			// dropped.
-			while (enumerator.MoveNext() && enumerator1.MoveNext())
+			while (masses.MoveNext() && intensities.MoveNext())
 			{
-				str.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0:0.#} {1:0.#}", new object[] { enumerator.Current, enumerator1.Current }));
+				writer.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0:0.#} {1:0.#}", new object[] { masses.Current, intensities.Current }));
 			}
 		}
 
 		private ISequestMs2LineWriter Writer(string run)
 		{
-			ISequestMs2LineWriter str;
-			if (this.writers.TryGetValue(run, out str))
+			ISequestMs2LineWriter writer;
+			if (this.writers.TryGetValue(run, out writer))
 			{
-				return str;
+				return writer;
 			}
 			try
 			{
-				str = this.InitializeWriter(run);
-				this.writers.Add(run, str);
+				writer = this.InitializeWriter(run);
+				this.writers.Add(run, writer);
 			}
-			catch (MS2FileCreationException mS2FileCreationException1)
+			catch (MS2FileCreationException exception)
 			{
-				MS2FileCreationException mS2FileCreationException = mS2FileCreationException1;
 				// A discarding writer is registered so only the first trace of a failed run
 				// throws. Later traces for that run are silently dropped instead of retrying.
 				this.writers.Add(run, new FailedFileMs2LineWriter());
-				throw new InvalidOperationException(mS2FileCreationException.Message, mS2FileCreationException);
+				throw new InvalidOperationException(exception.Message, exception);
 			}
-			return str;
+			return writer;
 		}
 
 		private ISequestMs2LineWriter InitializeWriter(string run)
 		{
 			// The stream creator decides where "<run>.ms2" goes.
-			string str = string.Concat(run, ".ms2");
-			Stream stream = this.streamCreator.CreateExportStream(str);
+			string fileName = string.Concat(run, ".ms2");
+			Stream stream = this.streamCreator.CreateExportStream(fileName);
 			StreamWriter streamWriter = new StreamWriter(stream);
 			SequestMs2LineWriter sequestMs2LineWriter = new SequestMs2LineWriter(streamWriter);
 			// These header lines must be written before any S line.
@@ -89,9 +88,9 @@ namespace SequestSqtMsmsImportExport
 
 		public void Dispose()
 		{
-			foreach (ISequestMs2LineWriter value in this.writers.Values)
+			foreach (ISequestMs2LineWriter writer in this.writers.Values)
 			{
-				value.Close();
+				writer.Close();
 			}
 			// Clearing the writers means a second Dispose closes nothing.
 			this.writers.Clear();
@@ -99,9 +98,9 @@ namespace SequestSqtMsmsImportExport
 
 		public void Flush()
 		{
-			foreach (ISequestMs2LineWriter value in this.writers.Values)
+			foreach (ISequestMs2LineWriter writer in this.writers.Values)
 			{
-				value.Flush();
+				writer.Flush();
 			}
 		}
 	}
