@@ -26,10 +26,10 @@ namespace SequestSqtMsmsImportExport
 		[ExportMetadata("Identifier", "SequestMs2Export")]
 		public static IExtensibilityDataWriter CreateExporter()
 		{
-			string str = "Choose folder for .ms2 files.\r\nNOTE .ms2 files within the selected folder may be overwritten.";
+			string prompt = "Choose folder for .ms2 files.\r\nNOTE .ms2 files within the selected folder may be overwritten.";
 			BrowserForFolderService browserForFolderService = new BrowserForFolderService(null);
 			// Cancelling throws, because an exporter has to return a writer.
-			if (!browserForFolderService.ShowDialog(str, null, false, null))
+			if (!browserForFolderService.ShowDialog(prompt, null, false, null))
 			{
 				throw new InvalidOperationException("Export was canceled.");
 			}
@@ -59,7 +59,6 @@ namespace SequestSqtMsmsImportExport
 
 		private static IEnumerable<IDictionary<string, object>> Import(IEnumerable<string> files)
 		{
-			IEnumerable<IDictionary<string, object>> dictionaries;
 			try
 			{
 				// ReadHits is lazy. AddRange drains it while the stream is open, so read errors
@@ -77,28 +76,22 @@ namespace SequestSqtMsmsImportExport
 				}
 				// Only this projection is deferred. A failure in ToExportFormat reaches the caller
 				// during enumeration, outside these catches.
-				dictionaries = 
-					from h in peptideSearchHits
-					select h.ToExportFormat();
+				return from h in peptideSearchHits select h.ToExportFormat();
 			}
-			catch (SecurityException securityException1)
+			catch (SecurityException securityException)
 			{
 				// File access failures are rethrown as InvalidOperationException with the original
 				// as inner exception. Parse errors from SqtReader already have that type.
-				SecurityException securityException = securityException1;
 				throw new InvalidOperationException(securityException.Message, securityException);
 			}
-			catch (IOException oException1)
+			catch (IOException ioException)
 			{
-				IOException oException = oException1;
-				throw new InvalidOperationException(oException.Message, oException);
+				throw new InvalidOperationException(ioException.Message, ioException);
 			}
-			catch (UnauthorizedAccessException unauthorizedAccessException1)
+			catch (UnauthorizedAccessException unauthorizedAccessException)
 			{
-				UnauthorizedAccessException unauthorizedAccessException = unauthorizedAccessException1;
 				throw new InvalidOperationException(unauthorizedAccessException.Message, unauthorizedAccessException);
 			}
-			return dictionaries;
 		}
 	}
 }

@@ -26,9 +26,9 @@ namespace SequestSqtMsmsImportExport
 			{
 				return new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.Read);
 			}
-			catch (IOException oException)
+			catch (IOException ioException)
 			{
-				throw WriteToFolderStreamCreator.CouldNotCreate(path, oException);
+				throw WriteToFolderStreamCreator.CouldNotCreate(path, ioException);
 			}
 			catch (UnauthorizedAccessException unauthorizedAccessException)
 			{
