@@ -150,13 +150,13 @@ namespace SequestSqtMsmsImportExport
 			}
 		}
 
-		private static void ValidateEntryCount(string[] currentLine, int expected)
+		private static void ValidateEntryCount(string[] entries, int expected)
 		{
-			if (currentLine.Length >= expected)
+			if (entries.Length >= expected)
 			{
 				return;
 			}
-			string line = string.Join("\t", currentLine);
+			string line = string.Join("\t", entries);
 			throw new InvalidOperationException(string.Format(CultureInfo.CurrentCulture, Resources.NotEnoughEntriesInLine, new object[] { line }));
 		}
 
